@@ -33,14 +33,15 @@ namespace SilverlightWS
             xmlDoc.XmlResolver = null;
             xmlDoc.LoadXml(InputXML);
             XmlNodeList collectionnodeList = xmlDoc.SelectNodes("./StrokeCollection");
+            StrokeCollection drawing = new StrokeCollection();
 
 
 
             foreach (XmlNode StrokeColl in collectionnodeList)//for each StrokeCollection...construct one
             {
-                strokes = InkObjectfromXAML(StrokeColl);
+                strokes = drawing = InkObjectfromXAML(StrokeColl);
             }
-            ThreadforConverttoPNG();
+            ThreadforConverttoPNG(drawing);
         }
         private static StrokeCollection InkObjectfromXAML(XmlNode StrokeColl)
         {
@@ -111,23 +112,25 @@ namespace SilverlightWS
             return points;
         }
 
-        private static void ThreadforConverttoPNG()
+        private static void ThreadforConverttoPNG(StrokeCollection drawing)
         {
 
-            Thread t = new Thread(ConverttoPNG);
+            Thread t = new Thread(() => ConverttoPNG(drawing));
             t.SetApartmentState(ApartmentState.STA);
             t.Start();
         }
 
-        private static void ConverttoPNG()
+        private static void ConverttoPNG(StrokeCollection drawing)
         {
 
       
             //working with inkobjects
             InkCanvas myInkCanvas = new InkCanvas();
 
-            myInkCanvas.Strokes = strokes;
+            myInkCanvas.Strokes = drawing;
             Rect mybounds = myInkCanvas.Strokes.GetBounds();
+            if (mybounds.IsEmpty)
+                return;
             RenderTargetBitmap r = new RenderTargetBitmap((int)mybounds.Right, (int)mybounds.Bottom, 96, 96, System.Windows.Media.PixelFormats.Default);
             r.Render(myInkCanvas);
 
@@ -138,8 +141,8 @@ namespace SilverlightWS
             ss.Save(myStream);
             myStream.Close();
             
-            strokeBytes  = myStream.ToArray();
-            System.IO.File.WriteAllBytes(@"E:\wwwroot\DevPainter\DevPainterWS\" + @"Images\" + Guid.NewGuid().ToString() + ".gif", strokeBytes);
+            byte[] gifBytes = strokeBytes = myStream.ToArray();
+            System.IO.File.WriteAllBytes(@"E:\wwwroot\DevPainter\DevPainterWS\" + @"Images\" + Guid.NewGuid().ToString() + ".gif", gifBytes);
         }
     }
 }
