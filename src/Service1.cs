@@ -41,7 +41,7 @@ namespace SilverlightWS
             {
                 strokes = drawing = InkObjectfromXAML(StrokeColl);
             }
-            ThreadforConverttoPNG(drawing);
+            ThreadforConverttoGIF(drawing);
         }
         private static StrokeCollection InkObjectfromXAML(XmlNode StrokeColl)
         {
@@ -112,15 +112,15 @@ namespace SilverlightWS
             return points;
         }
 
-        private static void ThreadforConverttoPNG(StrokeCollection drawing)
+        private static void ThreadforConverttoGIF(StrokeCollection drawing)
         {
 
-            Thread t = new Thread(() => ConverttoPNG(drawing));
+            Thread t = new Thread(() => ConverttoGIF(drawing));
             t.SetApartmentState(ApartmentState.STA);
             t.Start();
         }
 
-        private static void ConverttoPNG(StrokeCollection drawing)
+        private static void ConverttoGIF(StrokeCollection drawing)
         {
 
       
