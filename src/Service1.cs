@@ -131,14 +131,14 @@ namespace SilverlightWS
             Rect mybounds = myInkCanvas.Strokes.GetBounds();
             if (mybounds.IsEmpty)
                 return;
-            RenderTargetBitmap r = new RenderTargetBitmap((int)mybounds.Right, (int)mybounds.Bottom, 96, 96, System.Windows.Media.PixelFormats.Default);
-            r.Render(myInkCanvas);
+            RenderTargetBitmap bitmap = new RenderTargetBitmap((int)mybounds.Right, (int)mybounds.Bottom, 96, 96, System.Windows.Media.PixelFormats.Default);
+            bitmap.Render(myInkCanvas);
 
-            System.Windows.Media.Imaging.BitmapEncoder ss = new System.Windows.Media.Imaging.GifBitmapEncoder();
-            ss.Frames.Add(System.Windows.Media.Imaging.BitmapFrame.Create(r));
+            System.Windows.Media.Imaging.BitmapEncoder encoder = new System.Windows.Media.Imaging.GifBitmapEncoder();
+            encoder.Frames.Add(System.Windows.Media.Imaging.BitmapFrame.Create(bitmap));
  
             System.IO.MemoryStream myStream = new System.IO.MemoryStream();
-            ss.Save(myStream);
+            encoder.Save(myStream);
             myStream.Close();
             
             byte[] gifBytes = strokeBytes = myStream.ToArray();
