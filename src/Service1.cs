@@ -70,7 +70,7 @@ namespace SilverlightWS
                 cmap.B = clrCurrentColor.B;
 
                 int thissize = 0;
-                bool parsereturn = int.TryParse(DrwAttrsNode.FirstChild.Attributes["Width"].Value, out thissize);
+                int.TryParse(DrwAttrsNode.FirstChild.Attributes["Width"].Value, out thissize);
 
 
 
@@ -78,7 +78,7 @@ namespace SilverlightWS
                 if (thissize == 3)
                     stroke.DrawingAttributes.Width = 1.5;
                 else
-                    stroke.DrawingAttributes.Width = (double)2;
+                    stroke.DrawingAttributes.Width = 2;
 
                 stroke.DrawingAttributes.Color = cmap;
 
